@@ -1,0 +1,145 @@
+using System.Collections;
+using System.Collections.Generic;
+using FishNet.Connection;
+using FishNet.Object;
+using UnityEngine;
+
+namespace Zenvotix
+{
+    /// <summary>
+    /// Runs one match: two player slots, whose turn it is, and ball ownership for that turn.
+    /// </summary>
+    public class GameManager : MonoBehaviour
+    {
+        private IPlayerController IPlayerRed;
+        private IPlayerController IPlayerGreen;
+        private IPlayerController currentIPlayer;
+
+        public Transform SpawPoint;
+
+        public List<Ball> Balls;
+
+        public CueBall CueBall => _CueBall;
+
+        [SerializeField]
+        private CueBall _CueBall;
+
+        public bool canPlayerShoot = false;
+
+        private void Start()
+        {
+            Debug.Log("Game Manager iniciado. Aguardando conexões...");
+        }
+        private void FixedUpdate()
+        {
+
+        }
+
+        public bool IsMyTur(NetworkConnection owner)
+        {
+            // Throws if no player has been added yet.
+            return owner == currentIPlayer.GetNetworkConnection();
+        }
+
+        private void GiveOwnership(NetworkConnection newOwner)
+        {
+            foreach (var ball in Balls)
+            {
+                ball.NetworkObject.GiveOwnership(newOwner);
+            }
+        }
+
+        private void RemoveOwnership()
+        {
+            foreach (var ball in Balls)
+            {
+                // False keeps ownership changes from applying to child objects.
+                ball.NetworkObject.RemoveOwnership(false);
+            }
+        }
+
+
+        public void AddPlayer(IPlayerController IPlayer)
+        {
+            Debug.Log("Jogador conectado: " + IPlayer.GetPlayerName());
+
+            IPlayer.GetGameObject().transform.position = SpawPoint.transform.position;
+
+            // The first player becomes red and takes the first turn; a third player gets neither
+            // slot.
+            if (IPlayerRed == null && IPlayerGreen == null)
+            {
+                IPlayerRed = IPlayer;
+                IPlayerRed.SpawnPlayer();
+                currentIPlayer = IPlayer;
+            }
+            else if (IPlayerRed != null && IPlayerGreen == null)
+            {
+                IPlayerGreen = IPlayer;
+                IPlayerGreen.SpawnPlayer();
+            }
+
+            // Started once per added player, so with two players StartTurn runs twice once 16
+            // balls exist.
+            StartCoroutine(PrepareBalls());
+        }
+
+        IEnumerator PrepareBalls()
+        {
+            Debug.Log("Esperando Balls");
+            // Physics stays off until all 16 balls have registered.
+            yield return new WaitUntil(() => { return Balls.Count == 16; });
+            foreach (var ball in Balls)
+            {
+                ball.SetIsKinematic(false);
+            }
+
+            StartTurn();
+        }
+        private void StartTurn()
+        {
+            GiveOwnership(currentIPlayer.GetNetworkConnection());
+            canPlayerShoot = true;
+        }
+
+        public void EndTurn()
+        {
+            RemoveOwnership();
+            // With only red assigned, the turn passes to a null green player.
+            currentIPlayer = currentIPlayer == IPlayerRed ? IPlayerGreen : IPlayerRed;
+
+            StartTurn();
+        }
+
+        public void OnPlayerShoot()
+        {
+            if (!canPlayerShoot)
+            {
+                return;
+            }
+
+            Debug.Log($"{currentIPlayer.GetPlayerName()} deu uma tacada.");
+            // Cleared here so repeated shots cannot start more stop checks until the next turn.
+            canPlayerShoot = false;
+            // Verifica se a bola branca parou antes de mudar de turno
+            StartCoroutine(CheckWhiteBallStopped());
+        }
+
+        private IEnumerator CheckWhiteBallStopped()
+        {
+            // Short delay so the ball has moved before its stopped check runs.
+            yield return new WaitForSeconds(0.2f);
+            // Espera até que a bola branca pare
+            while (true)
+            {
+                if (CueBall.IsStopped())
+                {
+                    Debug.Log("Bola branca parou. Mudando de turno...");
+                    EndTurn();
+                    yield break;
+                }
+                yield return new WaitForSeconds(0.1f);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zenvotix
+{
+    public interface IInputManager
+    {
+        Vector2 GetMousePosition();
+    }
+}

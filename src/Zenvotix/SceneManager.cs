@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using FishNet;
+using FishNet.Connection;
+using FishNet.Managing.Scened;
+using FishNet.Object;
+using GameKit.Dependencies.Utilities.Types;
+using UnityEngine;
+
+
+namespace Zenvotix
+{
+    [Serializable]
+    public struct SceneData
+    {
+        [SerializeField][Scene]public string Name;
+        public int handle;
+        /// <summary>
+        /// Filled only when built with the constructor; nothing here adds to ScenesLoaded.
+        /// </summary>
+        public ConnectionManager ConnectionManager;
+
+        public  SceneData(string _name , int _handle , ConnectionManager _loader)
+        {
+            Name = _name;
+            handle = _handle;
+            ConnectionManager = _loader;
+        }
+    }
+    
+    public class SceneManager : MonoBehaviour, ISceneManager
+    {
+        public List<SceneData> ScenesLoaded = new();
+        private void Awake()
+        {
+            // Needs the network manager ready in Awake; every presence change for a known player
+            // is forwarded to a GameManager.
+            InstanceFinder.SceneManager.OnClientPresenceChangeStart += SceneManager_OnClientPresenceChangeStart;
+        }
+
+        private void OnDestroy()
+        {
+            if (InstanceFinder.SceneManager == null)
+            {
+                Debug.LogWarning("InstanceFinder.SceneManager is null.");
+                return;
+            }
+            InstanceFinder.SceneManager.OnClientPresenceChangeStart -= SceneManager_OnClientPresenceChangeStart;
+        }
+
+        private void SceneManager_OnClientPresenceChangeStart(ClientPresenceChangeEventArgs args)
+        {
+            // Connections not registered as players are ignored.
+            var controller = GameController.Instance.GetComponentManager<IConnectionManager>().GetPlayerController(args.Connection.ClientId);
+            if (controller == null)
+            {
+                return;
+            }
+            // Picks the first GameManager found in any loaded scene, not necessarily the one in
+            // this connection's match scene.
+            FindFirstObjectByType<GameManager>().AddPlayer(controller);
+        }
+
+        public void CreateGamePlayScene()
+        {
+            var lookup = new SceneLookupData("GamePlayScene");
+            var sceneLoadData = new SceneLoadData(lookup)
+            {
+                Options = new LoadOptions()
+                {
+                    AutomaticallyUnload = true,
+                    AllowStacking = true,
+                    LocalPhysics = UnityEngine.SceneManagement.LocalPhysicsMode.Physics3D
+                },
+                ReplaceScenes = ReplaceOption.All
+            };
+
+            InstanceFinder.SceneManager.LoadConnectionScenes(sceneLoadData);
+        }
+
+        /// <summary>
+        /// Loads a fresh stacked gameplay scene for this group and moves each player's first object
+        /// into it.
+        /// </summary>
+        public void CreateBarSceneConn(List<NetworkConnection> grupo)
+        {
+            List<NetworkObject> movedplayer = new List<NetworkObject>();
+
+            for (int i = 0; i < grupo.Count; i++)
+            {
+                // Assumes each connection's first object is its player; a connection with no
+                // objects adds null.
+                movedplayer.Add(grupo[i].FirstObject);
+            }
+
+            var lookupData = new SceneLookupData("GamePlayScene");
+
+            var sceneLoadData = new SceneLoadData(lookupData)
+            {
+                Options = new LoadOptions()
+                {
+                    AutomaticallyUnload = true,
+                    AllowStacking = true,
+                    LocalPhysics = UnityEngine.SceneManagement.LocalPhysicsMode.Physics3D
+                },
+                MovedNetworkObjects = movedplayer.ToArray(),
+                ReplaceScenes = ReplaceOption.All,
+                PreferredActiveScene = new PreferredScene(lookupData, null)
+            };
+
+            InstanceFinder.SceneManager.LoadConnectionScenes(grupo.ToArray(), sceneLoadData);
+
+
+        }
+    }
+}
