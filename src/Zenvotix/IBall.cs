@@ -1,0 +1,7 @@
+namespace Zenvotix
+{
+    public interface IBall
+    {
+        bool IsStopped();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zenvotix
+{
+    public interface IGameController
+    {
+        T GetComponentManager<T>() where T : class;
+    }
+}
