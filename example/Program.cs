@@ -96,6 +96,10 @@ public static class Program
             }
             Console.WriteLine($"Cue ball: {match.CueBall.transform.position}, stopped: {match.CueBall.IsStopped()}");
         }
+        foreach (var caster in UnityEngine.Object.FindObjectsByType<SphereCaster>(FindObjectsSortMode.None))
+        {
+            Console.WriteLine("Under the mouse: " + (caster.currentHitObject == null ? "nothing" : caster.currentHitObject.name));
+        }
     }
 
     private static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindAnyObjectByType<T>();
@@ -174,6 +178,11 @@ public static class Program
         var ui = Make<UIController>("UIController");
         Set(ui, "button", ui.gameObject.AddComponent<Button>());
         Set(ui, "slider", ui.gameObject.AddComponent<Slider>());
+        var caster = Make<SphereCaster>("SphereCaster");
+        caster.UseCamera = true;
+        caster.sphereRadius = 0.05f;
+        caster.maxDistance = 50;
+        caster.layerMask = 1 << TableLayer | 1 << BallLayer;
         var camera = Make<Camera>("Main Camera");
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0, 10, 0);

@@ -137,3 +137,62 @@ public class GameTests
         Near(start + new Vector3(Engine.FixedStep, 0, 0), body.transform.position, 1e-5f);
     }
 }
+
+public class AimTests
+{
+    public AimTests()
+    {
+        Engine.Quit();
+        Program.Start();
+        Program.Execute("connect");
+        Program.Execute("connect");
+        Program.Execute("wait 2.5");
+    }
+
+    private static CueBall CueBall => UnityEngine.Object.FindAnyObjectByType<CueBall>();
+
+    [Fact]
+    public void DragTurnsTheStickAroundTheCueBallUnlessItWouldCollide()
+    {
+        var stick = UnityEngine.Object.FindAnyObjectByType<StickHandlerOld>().transform;
+        Program.Execute("mouse 0 0");
+        Program.Execute("press");
+        Program.Execute("mouse 100 0");
+        var yaw = 50 * Mathf.Deg2Rad;
+        Near(new Vector3(-1.5f * MathF.Sin(yaw), 0, -1.5f * MathF.Cos(yaw)), stick.position - CueBall.transform.position);
+        Program.Execute("mouse 100 -1000");
+        Assert.Equal(1.5f * MathF.Sin(30 * Mathf.Deg2Rad), stick.position.y - CueBall.transform.position.y, 3);
+        Assert.Equal(1.5f, (stick.position - CueBall.transform.position).magnitude, 3);
+
+        var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+        wall.gameObject.layer = Program.TableLayer;
+        wall.size = new Vector3(4, 4, 4);
+        wall.transform.position = CueBall.transform.position;
+        var before = stick.position;
+        Program.Execute("mouse 300 0");
+        Assert.Equal(before, stick.position);
+    }
+
+    [Fact]
+    public void OwnerDragsTheCueBallOnlyInsideTheTableArea()
+    {
+        var metres = MathF.Tan(30 * Mathf.Deg2Rad) * 1920 / 1080 * 10 / 960;
+        Program.Execute("mouse 1056 540");
+        Program.Execute("press");
+        var placed = new Vector3(96 * metres, 0, 0);
+        Near(placed, CueBall.transform.position);
+        Program.Execute("mouse 1140 540");
+        Near(placed, CueBall.transform.position);
+    }
+
+    [Fact]
+    public void SphereCasterKeepsTheObjectUnderTheMouse()
+    {
+        var caster = UnityEngine.Object.FindAnyObjectByType<SphereCaster>();
+        Program.Execute("mouse 960 303");
+        Assert.Same(CueBall.gameObject, caster.currentHitObject);
+        Program.Execute("mouse 0 0");
+        Assert.Null(caster.currentHitObject);
+        Assert.Equal(caster.maxDistance, typeof(SphereCaster).GetField("currentHitDistance", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(caster));
+    }
+}
