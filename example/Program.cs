@@ -18,7 +18,7 @@ using Zenvotix;
 public static class Program
 {
     public const int TableLayer = 8, BallLayer = 9;
-    private const string Usage = "usage: connect | ip ADDRESS | wait SECONDS | force VALUE | shoot | status | mouse X Y | press | release";
+    private const string Usage = "usage: connect | ip ADDRESS | wait SECONDS | force VALUE | shoot | status | mouse X Y | press | release | save KEY VALUE | load KEY | remove KEY";
 
     public static void Main()
     {
@@ -74,6 +74,15 @@ public static class Program
                 break;
             case ["press" or "release"]:
                 Input.SetMouseButton(words[0] == "press");
+                break;
+            case ["save", var key, var value]:
+                Find<TestLocalStorage>().Save(key, value);
+                break;
+            case ["load", var key]:
+                Console.WriteLine(Find<TestLocalStorage>().Load(key));
+                break;
+            case ["remove", var key]:
+                Find<TestLocalStorage>().Remove(key);
                 break;
             default:
                 Console.WriteLine(Usage);
@@ -145,6 +154,7 @@ public static class Program
         Make<WaitingListController>("WaitingListController");
         Make<GameServer>("GameServer");
         Make<SetIpServer>("SetIpServer");
+        Make<TestLocalStorage>("TestLocalStorage");
     }
 
     private static void GamePlay()

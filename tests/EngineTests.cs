@@ -119,4 +119,15 @@ public class EngineTests
         Engine.Run(4);
         Assert.True(ball.IsStopped());
     }
+
+    [Fact]
+    public void LocalStorageLoadsASavedValueUntilItIsRemoved()
+    {
+        Program.Start();
+        var storage = UnityEngine.Object.FindAnyObjectByType<TestLocalStorage>();
+        storage.Save("best", "42");
+        Assert.Equal("42", storage.Load("best"));
+        storage.Remove("best");
+        Assert.Equal("", storage.Load("best"));
+    }
 }
