@@ -11,9 +11,9 @@ namespace Zenvotix
     /// </summary>
     public class GameManager : MonoBehaviour
     {
-        private IPlayerController IPlayerRed;
-        private IPlayerController IPlayerGreen;
-        private IPlayerController currentIPlayer;
+        private IPlayerController playerRed;
+        private IPlayerController playerGreen;
+        private IPlayerController currentPlayer;
 
         public Transform SpawPoint;
 
@@ -35,10 +35,10 @@ namespace Zenvotix
 
         }
 
-        public bool IsMyTur(NetworkConnection owner)
+        public bool IsMyTurn(NetworkConnection owner)
         {
             // Throws if no player has been added yet.
-            return owner == currentIPlayer.GetNetworkConnection();
+            return owner == currentPlayer.GetNetworkConnection();
         }
 
         private void GiveOwnership(NetworkConnection newOwner)
@@ -59,24 +59,24 @@ namespace Zenvotix
         }
 
 
-        public void AddPlayer(IPlayerController IPlayer)
+        public void AddPlayer(IPlayerController player)
         {
-            Debug.Log("Jogador conectado: " + IPlayer.GetPlayerName());
+            Debug.Log("Jogador conectado: " + player.GetPlayerName());
 
-            IPlayer.GetGameObject().transform.position = SpawPoint.transform.position;
+            player.GetGameObject().transform.position = SpawPoint.transform.position;
 
             // The first player becomes red and takes the first turn; a third player gets neither
             // slot.
-            if (IPlayerRed == null && IPlayerGreen == null)
+            if (playerRed == null && playerGreen == null)
             {
-                IPlayerRed = IPlayer;
-                IPlayerRed.SpawnPlayer();
-                currentIPlayer = IPlayer;
+                playerRed = player;
+                playerRed.SpawnPlayer();
+                currentPlayer = player;
             }
-            else if (IPlayerRed != null && IPlayerGreen == null)
+            else if (playerRed != null && playerGreen == null)
             {
-                IPlayerGreen = IPlayer;
-                IPlayerGreen.SpawnPlayer();
+                playerGreen = player;
+                playerGreen.SpawnPlayer();
             }
 
             // Started once per added player, so with two players StartTurn runs twice once 16
@@ -98,7 +98,7 @@ namespace Zenvotix
         }
         private void StartTurn()
         {
-            GiveOwnership(currentIPlayer.GetNetworkConnection());
+            GiveOwnership(currentPlayer.GetNetworkConnection());
             canPlayerShoot = true;
         }
 
@@ -106,7 +106,7 @@ namespace Zenvotix
         {
             RemoveOwnership();
             // With only red assigned, the turn passes to a null green player.
-            currentIPlayer = currentIPlayer == IPlayerRed ? IPlayerGreen : IPlayerRed;
+            currentPlayer = currentPlayer == playerRed ? playerGreen : playerRed;
 
             StartTurn();
         }
@@ -118,7 +118,7 @@ namespace Zenvotix
                 return;
             }
 
-            Debug.Log($"{currentIPlayer.GetPlayerName()} deu uma tacada.");
+            Debug.Log($"{currentPlayer.GetPlayerName()} deu uma tacada.");
             // Cleared here so repeated shots cannot start more stop checks until the next turn.
             canPlayerShoot = false;
             // Verifica se a bola branca parou antes de mudar de turno

@@ -71,7 +71,7 @@ namespace Zenvotix
         public  void CmdLaunch()
         {
             GameManager gm  = FindAnyObjectByType<GameManager>();
-            if (!gm.IsMyTur(Owner))
+            if (!gm.IsMyTurn(Owner))
             {
                 TargetMessage(Owner,"Turno do oponente");
                 return;
