@@ -12,7 +12,7 @@ namespace Zenvotix
     /// </summary>
     public class PlayerController : NetworkBehaviour, IPlayerController
     {
-        private IInputManager IInputManager;
+        private IInputManager inputManager;
         public StickHandlerOld PrefabStick;
 
         public readonly SyncVar<string> Name = new();
@@ -26,11 +26,11 @@ namespace Zenvotix
         {
             get
             {
-                if (IInputManager == null)
+                if (inputManager == null)
                 {
-                    IInputManager = GameController.Instance.GetComponentManager<IInputManager>();
+                    inputManager = GameController.Instance.GetComponentManager<IInputManager>();
                 }
-                return IInputManager;
+                return inputManager;
             }
         }
 
@@ -88,7 +88,7 @@ namespace Zenvotix
         /// </summary>
         public void SpawnPlayer()
         {
-            var prefab = Instantiate<StickHandlerOld>(PrefabStick, transform.position, transform.rotation);
+            var prefab = Instantiate(PrefabStick, transform.position, transform.rotation);
             Spawn(prefab.gameObject, Owner);
         }
     }

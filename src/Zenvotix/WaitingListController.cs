@@ -13,7 +13,7 @@ namespace Zenvotix
 
     public class WaitingListController : MonoBehaviourSingleton<WaitingListController>
     {
-        private readonly Dictionary<int, IPlayerController> IPlayers = new();
+        private readonly Dictionary<int, IPlayerController> playersById = new();
         private readonly List<PlayerController> players = new List<PlayerController>();
 
         private void Start()
@@ -22,7 +22,7 @@ namespace Zenvotix
             if (InstanceFinder.IsServerStarted)
             {
                 // Every 2 seconds, pairs the first two waiting players into a new match scene.
-                InvokeRepeating(nameof(RemoveAllPlayers), 2f, 2f);
+                InvokeRepeating(nameof(PairPlayers), 2f, 2f);
             }
 
             if (InstanceFinder.IsClientStarted)
@@ -38,24 +38,23 @@ namespace Zenvotix
             {
                 // Destroying the queue on the server stops the server connection.
                 InstanceFinder.ServerManager.StopConnection(true);
-                CancelInvoke(nameof(RemoveAllPlayers));
+                CancelInvoke(nameof(PairPlayers));
             }
         }
 
         internal void AddConnection(int clientId, IPlayerController playerController)
         {
             // Throws on a duplicate client id.
-            IPlayers.Add(clientId, playerController);
+            playersById.Add(clientId, playerController);
             players.Add((PlayerController)playerController);
         }
 
         internal void RemoveConnection(int clientId)
         {
-            if (IPlayers.TryGetValue(clientId, out IPlayerController player))
+            if (playersById.TryGetValue(clientId, out IPlayerController player))
             {
-                IPlayers.Remove(clientId);
-                var playerController = (PlayerController)player;
-                players.Remove(playerController);
+                playersById.Remove(clientId);
+                players.Remove((PlayerController)player);
                 Debug.Log($"Player with ID {clientId} removed successfully.");
             }
             else
@@ -64,16 +63,16 @@ namespace Zenvotix
             }
         }
 
-        private void RemoveAllPlayers()
+        private void PairPlayers()
         {
             // With fewer than two waiting players nothing happens until the next tick.
-            if (IPlayers.Count < 2)
+            if (playersById.Count < 2)
             {
                 return;
             }
 
             // Dictionary order is not guaranteed, so "first two" is not strictly arrival order.
-            List<IPlayerController> playerToRemove = IPlayers.Values.Take(2).ToList();
+            List<IPlayerController> playerToRemove = playersById.Values.Take(2).ToList();
 
             ISceneManager scenes = GameController.Instance.GetComponentManager<ISceneManager>();
 
@@ -93,10 +92,10 @@ namespace Zenvotix
             foreach (var player in playerToRemove)
             {
                 players.Remove(player as PlayerController);
-                IPlayers.Remove(player.GetNetworkConnection().ClientId);
+                playersById.Remove(player.GetNetworkConnection().ClientId);
             }
 
-            Debug.Log($"Removed {2} players from the waiting list.");
+            Debug.Log("Removed 2 players from the waiting list.");
         }
     }
 }
