@@ -44,8 +44,7 @@ namespace Zenvotix
             if (players.TryGetValue(id, out var player))
             {
                 players.Remove(id);
-                var playerController = (PlayerController)player;
-                visuPLayer.Remove(playerController);
+                visuPLayer.Remove((PlayerController)player);
                 Debug.Log($"Player with ID {id} removed successfully.");
             }
             else
@@ -60,8 +59,7 @@ namespace Zenvotix
         /// </summary>
         public IPlayerController GetPlayerController(int id)
         {
-            IPlayerController controller = null;
-            players.TryGetValue(id, out controller);
+            players.TryGetValue(id, out var controller);
             return controller;
         }
     }
