@@ -20,11 +20,11 @@ namespace Zenvotix
         /// </summary>
         public ConnectionManager ConnectionManager;
 
-        public  SceneData(string _name , int _handle , ConnectionManager _loader)
+        public  SceneData(string _name , int _handle , ConnectionManager _connectionManager)
         {
             Name = _name;
             handle = _handle;
-            ConnectionManager = _loader;
+            ConnectionManager = _connectionManager;
         }
     }
     
@@ -84,13 +84,13 @@ namespace Zenvotix
         /// </summary>
         public void CreateBarSceneConn(List<NetworkConnection> grupo)
         {
-            List<NetworkObject> movedplayer = new List<NetworkObject>();
+            List<NetworkObject> movedPlayers = new List<NetworkObject>();
 
             for (int i = 0; i < grupo.Count; i++)
             {
                 // Assumes each connection's first object is its player; a connection with no
                 // objects adds null.
-                movedplayer.Add(grupo[i].FirstObject);
+                movedPlayers.Add(grupo[i].FirstObject);
             }
 
             var lookupData = new SceneLookupData("GamePlayScene");
@@ -103,7 +103,7 @@ namespace Zenvotix
                     AllowStacking = true,
                     LocalPhysics = UnityEngine.SceneManagement.LocalPhysicsMode.Physics3D
                 },
-                MovedNetworkObjects = movedplayer.ToArray(),
+                MovedNetworkObjects = movedPlayers.ToArray(),
                 ReplaceScenes = ReplaceOption.All,
                 PreferredActiveScene = new PreferredScene(lookupData, null)
             };
