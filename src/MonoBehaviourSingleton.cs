@@ -10,7 +10,7 @@ public abstract class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBe
    protected virtual void Awake()
    {
       // A later duplicate destroys its whole GameObject, so the first instance always wins.
-      if (MonoBehaviourSingleton<T>.Instance != null && MonoBehaviourSingleton<T>.Instance != this)
+      if (Instance != null && Instance != this)
       {
          Destroy(gameObject);
          return;

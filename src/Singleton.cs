@@ -20,6 +20,6 @@ public abstract class Singleton<T> where T : Singleton<T>
 
     protected static T CreateInstance()
     {
-        return (Activator.CreateInstance(typeof(T) , true) as T);
+        return Activator.CreateInstance(typeof(T), true) as T;
     }
 }

@@ -88,7 +88,7 @@ namespace Zenvotix
         {
             Debug.Log("Esperando Balls");
             // Physics stays off until all 16 balls have registered.
-            yield return new WaitUntil(() => { return Balls.Count == 16; });
+            yield return new WaitUntil(() => Balls.Count == 16);
             foreach (var ball in Balls)
             {
                 ball.SetIsKinematic(false);
