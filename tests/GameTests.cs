@@ -76,6 +76,32 @@ public class GameTests
     }
 
     [Fact]
+    public void HostStartedBeforeTheQueueKeepsPairingPlayers()
+    {
+        InstanceFinder.ClientManager.StartConnection();
+        Program.Execute("connect");
+        Program.Execute("wait 2.5");
+        Assert.NotNull(UnityEngine.Object.FindAnyObjectByType<GameManager>());
+    }
+
+    [Fact]
+    public void EachMatchKeepsItsOwnBallsPlayersAndShots()
+    {
+        Match();
+        Match();
+        var matches = UnityEngine.Object.FindObjectsByType<GameManager>(FindObjectsSortMode.None);
+        Assert.All(matches, match => Assert.Equal(16, match.Balls.Count));
+        Assert.All(matches, match => Assert.True(match.canPlayerShoot));
+        Program.Execute("force 8");
+        Program.Execute("shoot");
+        Assert.All(matches, match => Assert.False(match.canPlayerShoot));
+
+        GameController.Instance.GetComponentManager<ISceneManager>().CreateBarSceneConn(Players.Take(2).Select(p => p.Owner).ToList());
+        Program.Execute("wait 0.1");
+        Assert.Equal(2, Lines.Count(line => line == "Jogador conectado: Jogador0"));
+    }
+
+    [Fact]
     public void MatchGivesTheFirstPlayerTheBallsOnceAllHaveRegistered()
     {
         var match = Match();
@@ -118,6 +144,25 @@ public class GameTests
         Assert.True(match.CueBall.IsStopped());
         Assert.Equal(1, match.CueBall.OwnerId);
         Assert.True(match.canPlayerShoot);
+    }
+
+    [Fact]
+    public void LonePlayerKeepsTheTurnAndALateSecondPlayerStartsNoExtraTurn()
+    {
+        Program.Execute("connect");
+        GameController.Instance.GetComponentManager<ISceneManager>().CreateBarSceneConn(new() { Players[0].Owner });
+        Program.Execute("force 8");
+        Program.Execute("shoot");
+        Program.Execute("wait 8");
+        var match = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+        Assert.Equal(0, match.CueBall.OwnerId);
+        Assert.True(match.canPlayerShoot);
+        Program.Execute("shoot");
+        Program.Execute("connect");
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(Players[1].gameObject, match.gameObject.scene);
+        match.AddPlayer(Players[1]);
+        Engine.Frame();
+        Assert.False(match.canPlayerShoot);
     }
 
     [Fact]
@@ -194,5 +239,14 @@ public class AimTests
         Program.Execute("mouse 0 0");
         Assert.Null(caster.currentHitObject);
         Assert.Equal(caster.maxDistance, typeof(SphereCaster).GetField("currentHitDistance", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(caster));
+
+        foreach (var camera in UnityEngine.Object.FindObjectsByType<Camera>(FindObjectsSortMode.None))
+        {
+            camera.tag = "Untagged";
+        }
+        caster.UseCamera = false;
+        caster.transform.rotation = Quaternion.Euler(0, 180, 0);
+        Engine.Frame();
+        Assert.Same(CueBall.gameObject, caster.currentHitObject);
     }
 }

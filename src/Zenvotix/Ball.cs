@@ -16,9 +16,9 @@ namespace Zenvotix
         public virtual void Start()
         {
             TryGetComponent<Rigidbody>(out rigidbody);
-            // Registers itself with the GameManager's ball list and removes itself in OnDestroy,
-            // so the list only tracks live balls.
-            FindAnyObjectByType<GameManager>()?.Balls.Add(this);
+            // Registers itself with its own scene's GameManager ball list and removes itself in
+            // OnDestroy, so the list only tracks live balls.
+            GameManager.FindInScene(gameObject.scene)?.Balls.Add(this);
         }
 
         private void FixedUpdate()
@@ -51,7 +51,7 @@ namespace Zenvotix
 
         private void OnDestroy()
         {
-            FindAnyObjectByType<GameManager>()?.Balls.Remove(this);
+            GameManager.FindInScene(gameObject.scene)?.Balls.Remove(this);
         }
     }
 }

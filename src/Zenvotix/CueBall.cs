@@ -42,9 +42,9 @@ namespace Zenvotix
         public void Movement(Vector3 direction, float forceStick)
         {
             rigidbody.AddForce(direction * forceStick, ForceMode.Impulse);
-            // Reports the shot to the match manager so it can wait for the ball to stop and pass
-            // the turn.
-            FindAnyObjectByType<GameManager>().OnPlayerShoot();
+            // Reports the shot to this scene's match manager so it can wait for the ball to stop
+            // and pass the turn.
+            GameManager.FindInScene(gameObject.scene)?.OnPlayerShoot();
         }
 
         private void DragController()

@@ -1,8 +1,10 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using FishNet.Connection;
 using FishNet.Object;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Zenvotix
 {
@@ -30,6 +32,15 @@ namespace Zenvotix
         {
             Debug.Log("Game Manager iniciado. Aguardando conexões...");
         }
+
+        /// <summary>
+        /// The manager of the match held in the given scene, or null.
+        /// </summary>
+        public static GameManager FindInScene(Scene scene)
+        {
+            return Array.Find(FindObjectsByType<GameManager>(FindObjectsSortMode.None), manager => manager.gameObject.scene == scene);
+        }
+
         private void FixedUpdate()
         {
 
@@ -72,16 +83,14 @@ namespace Zenvotix
                 playerRed = player;
                 playerRed.SpawnPlayer();
                 currentPlayer = player;
+                // Started once, with the first player, so StartTurn runs once when 16 balls exist.
+                StartCoroutine(PrepareBalls());
             }
             else if (playerRed != null && playerGreen == null)
             {
                 playerGreen = player;
                 playerGreen.SpawnPlayer();
             }
-
-            // Started once per added player, so with two players StartTurn runs twice once 16
-            // balls exist.
-            StartCoroutine(PrepareBalls());
         }
 
         IEnumerator PrepareBalls()
@@ -105,8 +114,8 @@ namespace Zenvotix
         public void EndTurn()
         {
             RemoveOwnership();
-            // With only red assigned, the turn passes to a null green player.
-            currentPlayer = currentPlayer == playerRed ? playerGreen : playerRed;
+            // With only red assigned, the turn stays with red.
+            currentPlayer = currentPlayer == playerRed && playerGreen != null ? playerGreen : playerRed;
 
             StartTurn();
         }

@@ -43,9 +43,7 @@ namespace Zenvotix
         {
             if (_synchronizePhysics || _synchronizePhysics2D)
             {
-                // The handle is added again, not removed, so this scene stays marked as
-                // synchronized.
-                _synchronizedScenes.Add(gameObject.scene.handle);
+                _synchronizedScenes.Remove(gameObject.scene.handle);
                 TimeManager.OnPrePhysicsSimulation -= TimeManager_OnPrePhysicsSimulation;
             }
         }

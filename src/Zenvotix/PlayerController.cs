@@ -84,12 +84,12 @@ namespace Zenvotix
 
         /// <summary>
         /// The spawned stick is owned by this player's connection, so only that client gets
-        /// owner-side input on it.
+        /// owner-side input on it; it is spawned in this player's match scene.
         /// </summary>
         public void SpawnPlayer()
         {
             var prefab = Instantiate(PrefabStick, transform.position, transform.rotation);
-            Spawn(prefab.gameObject, Owner);
+            Spawn(prefab.gameObject, Owner, gameObject.scene);
         }
     }
 }

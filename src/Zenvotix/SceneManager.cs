@@ -33,8 +33,8 @@ namespace Zenvotix
         public List<SceneData> ScenesLoaded = new();
         private void Awake()
         {
-            // Needs the network manager ready in Awake; every presence change for a known player
-            // is forwarded to a GameManager.
+            // Needs the network manager ready in Awake; a known player joining a scene is forwarded
+            // to that scene's GameManager.
             InstanceFinder.SceneManager.OnClientPresenceChangeStart += SceneManager_OnClientPresenceChangeStart;
         }
 
@@ -50,15 +50,13 @@ namespace Zenvotix
 
         private void SceneManager_OnClientPresenceChangeStart(ClientPresenceChangeEventArgs args)
         {
-            // Connections not registered as players are ignored.
+            // Connections not registered as players, and players leaving a scene, are ignored.
             var controller = GameController.Instance.GetComponentManager<IConnectionManager>().GetPlayerController(args.Connection.ClientId);
-            if (controller == null)
+            if (controller == null || !args.Added)
             {
                 return;
             }
-            // Picks the first GameManager found in any loaded scene, not necessarily the one in
-            // this connection's match scene.
-            FindFirstObjectByType<GameManager>().AddPlayer(controller);
+            GameManager.FindInScene(args.Scene).AddPlayer(controller);
         }
 
         public void CreateGamePlayScene()

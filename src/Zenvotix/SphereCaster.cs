@@ -17,7 +17,7 @@ namespace Zenvotix
         private void Update()
         {
             Vector3 mousePosition = Input.mousePosition;
-            Ray ray = Camera.main.ScreenPointToRay(mousePosition);
+            Ray ray = UseCamera ? Camera.main.ScreenPointToRay(mousePosition) : default;
             if (UseCamera)
             {
                 origin = ray.origin;

@@ -24,7 +24,7 @@ namespace Zenvotix
         public override void OnStartNetwork()
         {
             base.OnStartNetwork();
-            SetTarget(FindAnyObjectByType<GameManager>().CueBall);
+            SetTarget(GameManager.FindInScene(gameObject.scene).CueBall);
         }
 
         public override void OnStartServer()
@@ -70,7 +70,7 @@ namespace Zenvotix
         [ServerRpc]
         public  void CmdLaunch()
         {
-            GameManager gm  = FindAnyObjectByType<GameManager>();
+            GameManager gm  = GameManager.FindInScene(gameObject.scene);
             if (!gm.IsMyTurn(Owner))
             {
                 TargetMessage(Owner,"Turno do oponente");

@@ -24,10 +24,9 @@ namespace Zenvotix
                 // Every 2 seconds, pairs the first two waiting players into a new match scene.
                 InvokeRepeating(nameof(PairPlayers), 2f, 2f);
             }
-
-            if (InstanceFinder.IsClientStarted)
+            else if (InstanceFinder.IsClientStarted)
             {
-                // Only the server keeps the queue; a client, including a host, destroys it.
+                // Only the server, including a host, keeps the queue; a client-only instance destroys it.
                 Destroy(gameObject);
             }
         }

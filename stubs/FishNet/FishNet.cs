@@ -79,8 +79,12 @@ namespace FishNet.Managing
             Started = false;
         }
 
-        public void Spawn(GameObject go, NetworkConnection ownerConnection = null)
+        public void Spawn(GameObject go, NetworkConnection ownerConnection = null, UnityEngine.SceneManagement.Scene scene = null)
         {
+            if (scene != null)
+            {
+                UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(go, scene);
+            }
             var networkObject = go.GetComponent<NetworkObject>();
             spawned.Add(networkObject);
             networkObject.GiveOwnership(ownerConnection);
@@ -176,11 +180,15 @@ namespace FishNet.Managing.Scened
 
     public struct ClientPresenceChangeEventArgs
     {
+        public UnityEngine.SceneManagement.Scene Scene;
         public NetworkConnection Connection;
+        public bool Added;
     }
 
     public class SceneManager
     {
+        private readonly Dictionary<NetworkConnection, UnityEngine.SceneManagement.Scene> connectionScenes = new();
+
         public event Action<ClientPresenceChangeEventArgs> OnClientPresenceChangeStart;
 
         public void LoadConnectionScenes(SceneLoadData sceneLoadData) => LoadConnectionScenes(Array.Empty<NetworkConnection>(), sceneLoadData);
@@ -188,9 +196,15 @@ namespace FishNet.Managing.Scened
         /// <summary>
         /// Makes a new scene per load (every caller allows stacking), spawns its network objects,
         /// moves MovedNetworkObjects into it, then raises the presence change for each connection.
+        /// Each caller replaces all scenes: a connection first leaves the scene of its previous load,
+        /// which stays loaded.
         /// </summary>
         public void LoadConnectionScenes(NetworkConnection[] conns, SceneLoadData sceneLoadData)
         {
+            foreach (var conn in conns.Where(connectionScenes.ContainsKey))
+            {
+                OnClientPresenceChangeStart?.Invoke(new ClientPresenceChangeEventArgs { Scene = connectionScenes[conn], Connection = conn });
+            }
             var scene = UnityEngine.SceneManagement.SceneManager.LoadScene(sceneLoadData.SceneLookupDatas[0].Name, sceneLoadData.Options.LocalPhysics);
             foreach (var networkObject in UnityEngine.Object.FindObjectsByType<NetworkObject>(FindObjectsSortMode.None).Where(n => n.gameObject.scene == scene))
             {
@@ -202,7 +216,8 @@ namespace FishNet.Managing.Scened
             }
             foreach (var conn in conns)
             {
-                OnClientPresenceChangeStart?.Invoke(new ClientPresenceChangeEventArgs { Connection = conn });
+                connectionScenes[conn] = scene;
+                OnClientPresenceChangeStart?.Invoke(new ClientPresenceChangeEventArgs { Scene = scene, Connection = conn, Added = true });
             }
         }
     }
@@ -256,7 +271,7 @@ namespace FishNet.Object
         {
         }
 
-        public void Spawn(GameObject go, NetworkConnection ownerConnection) => InstanceFinder.ServerManager.Spawn(go, ownerConnection);
+        public void Spawn(GameObject go, NetworkConnection ownerConnection, UnityEngine.SceneManagement.Scene scene) => InstanceFinder.ServerManager.Spawn(go, ownerConnection, scene);
     }
 }
 
